@@ -239,4 +239,38 @@ public class TotemTests
             Assert.True(level.IsMatch());
         }
     }
+
+    [Fact]
+    public void EachPersonFacesTheTotemFromWhereTheyStand()
+    {
+        for (int i = 0; i < 6; i++)
+        {
+            Program.Play("up");
+        }
+
+        PeopleManager people = Manager.m_PeopleManager;
+        foreach (Animator person in people.GetComponentsInChildren<Animator>())
+        {
+            Vector3 position = person.transform.localPosition;
+            double angle = Math.Atan2(-position.z, position.x) * 180.0 / Math.PI;
+            RuntimeAnimatorController expected = angle <= 30 || angle >= 150 ? people.m_SideController
+                : angle <= 60 || angle >= 120 ? people.m_Back45Controller : people.m_BackController;
+            Assert.Equal(expected, person.runtimeAnimatorController);
+            Assert.Equal(angle >= 120, person.transform.localScale.x < 0);
+        }
+    }
+
+    [Fact]
+    public void ALevelPlayedBeforeIsSetUpAgain()
+    {
+        // win level 1, lose level 2 twice, which ends the game, then win level 1 again
+        Align();
+        Program.Play("wait 60");
+        Assert.Equal(0, CurrentLevel.transform.GetSiblingIndex());
+        Align();
+        Program.Play("wait 6");
+
+        Assert.Equal(1, CurrentLevel.transform.GetSiblingIndex());
+        Assert.Equal(CurrentLevel.pieces, CurrentLevel.TotemBase.GetComponentsInChildren<TotemPiece>());
+    }
 }

@@ -67,6 +67,7 @@ public class LevelManager : MonoBehaviour
 
         var currentLevelIndex = currentLevel.transform.GetSiblingIndex();
         currentLevel = transform.GetChild(currentLevelIndex + 1).GetComponent<Level>();
+        if (currentLevel.pieces != null) currentLevel.SetupLevel();
 
         StartNextLevel();
     }

@@ -91,7 +91,7 @@ public class PeopleManager : MonoBehaviour
                 copy.GetComponent<Animator>().runtimeAnimatorController = m_SideController;
             }
             // Back 45 view
-            else if (angle <= 45 && angle >= 60 || angle <= 150 && angle >= 120)
+            else if (angle >= 30 && angle <= 60 || angle <= 150 && angle >= 120)
             {
                 copy.GetComponent<Animator>().runtimeAnimatorController = m_Back45Controller;
             }
