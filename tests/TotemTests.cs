@@ -216,6 +216,7 @@ public class TotemTests
     public void TheCameraShakesForThreeSecondsAtSunset()
     {
         Transform camera = Manager.m_ScreenShake.transform;
+        Vector3 centre = camera.localPosition;
         Program.Play("wait 20.5");
         Vector3 shaking = camera.localPosition;
         Program.Play("wait 0.1");
@@ -225,6 +226,7 @@ public class TotemTests
         Vector3 still = camera.localPosition;
         Program.Play("wait 1");
         Assert.Equal(still, camera.localPosition);
+        Assert.Equal(centre, still);
     }
 
     [Fact]

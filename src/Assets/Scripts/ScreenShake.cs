@@ -19,6 +19,10 @@ public class ScreenShake : MonoBehaviour
         {
             transform.localPosition = m_CentrePosition + UnityEngine.Random.insideUnitSphere * shakeAmount;
             shake -= Time.deltaTime;
+            if (shake <= 0)
+            {
+                transform.localPosition = m_CentrePosition;
+            }
         }
         else
         {
