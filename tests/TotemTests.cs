@@ -39,7 +39,7 @@ public class TotemTests
         return Manager.m_PeopleManager.GetComponentsInChildren<Animator>()[0].state;
     }
 
-    // Turns each piece from the bottom up to side 0, where Level.PopulatePoll lines the stickers
+    // Turns each piece from the bottom up to side 0, where Level.PopulatePool lines the stickers
     // up, then the top one a full turn if it takes that to win
     private static void Align(Action afterTurn = null)
     {

@@ -37,7 +37,7 @@ public class Level : MonoBehaviour
         allStickers = loadStickerTextures();
 
         // Select stickers at random
-        chosenStickers = PopulatePoll();
+        chosenStickers = PopulatePool();
 
         pieces = new List<TotemPiece>();
 
@@ -96,7 +96,7 @@ public class Level : MonoBehaviour
     /// Randomly select stickers so that there are at least one matching pair available to combine the blocks.
     /// </summary>
     /// <returns></returns>
-    private List<Sticker> PopulatePoll()
+    private List<Sticker> PopulatePool()
     {
         int numStickersNeeded = m_NumBlocks * m_NumSides;
         var stickers = new List<Sticker>();
