@@ -114,8 +114,7 @@ public class LevelManager : MonoBehaviour
             Animation anim = Instantiate(m_TotemAnimations[random]);
 
             anim.transform.parent = currentLevel.TotemBase;
-            var position = piece.transform.localPosition;
-            anim.transform.localPosition = new Vector3(position.x, position.y, position.z);
+            anim.transform.localPosition = piece.transform.localPosition;
             anim.transform.localRotation = Quaternion.AngleAxis(180.0f, Vector3.up);
 
             var renderers = anim.GetComponentsInChildren<Renderer>();

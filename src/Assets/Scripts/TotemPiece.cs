@@ -133,7 +133,7 @@ public class TotemPiece : MonoBehaviour
 
         foreach(Renderer rend in m_Sides)
         {
-            rend.material.color = new Color(color.r, color.g, color.b, color.a);
+            rend.material.color = color;
         }
     }
 }
